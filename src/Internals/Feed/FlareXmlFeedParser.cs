@@ -122,7 +122,7 @@ namespace FlareNet.Core.Internals.Feed
             return new Release[0];
         }
 
-        private static Update ParseUpdate(XElement update)
+        private static Models.Update ParseUpdate(XElement update)
         {
             // Uri(string) throws UriFormatException unless the url is absolute, e.g. for
             // "setup.exe".
@@ -132,7 +132,7 @@ namespace FlareNet.Core.Internals.Feed
             // Optional attributes come back as "", so Arguments is empty, not null, when absent.
             var arguments = GetOptionalAttributeValue(update, "arguments");
 
-            return new Update(new System.Uri(url), ParseReliabilityOptions(length, hash))
+            return new Models.Update(new System.Uri(url), ParseReliabilityOptions(length, hash))
             {
                 Arguments = arguments
             };
