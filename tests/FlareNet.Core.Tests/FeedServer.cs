@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Policy;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -37,11 +38,12 @@ namespace FlareNet.Core.Tests
 
         /// <summary>
         /// Isolated storage outlives a run, so each test starts by removing what an earlier one
-        /// stored.
+        /// stored. The store is the library's own: the domain store of FlareNet.Core.
         /// </summary>
         public static void ClearStoredUpdates()
         {
-            using (var store = IsolatedStorageFile.GetUserStoreForDomain())
+            const IsolatedStorageScope domainScope = IsolatedStorageScope.User | IsolatedStorageScope.Domain | IsolatedStorageScope.Assembly;
+            using (var store = IsolatedStorageFile.GetStore(domainScope, AppDomain.CurrentDomain.Evidence, typeof(Url), typeof(FlareUpdater).Assembly.Evidence, typeof(Url)))
             {
                 if (store.FileExists("StoredUpdates.dat"))
                     store.DeleteFile("StoredUpdates.dat");
