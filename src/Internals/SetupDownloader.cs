@@ -22,14 +22,16 @@ namespace FlareNet.Core.Internals
 			Guard.NotNull(url, nameof(url));
 			Guard.NotEmpty(setupFilePath, nameof(setupFilePath));
 
-			var response = await _httpClient.GetAsync(url);
-			// Fails before anything is written to disk on a non-success status.
-			response.EnsureSuccessStatusCode();
+			using (var response = await _httpClient.GetAsync(url))
+			{
+				// Fails before anything is written to disk on a non-success status.
+				response.EnsureSuccessStatusCode();
 
-			EnsureDirectoryExists(setupFilePath);
+				EnsureDirectoryExists(setupFilePath);
 
-			var responseStream = await response.Content.ReadAsStreamAsync();
-			await SaveSetup(setupFilePath, responseStream);
+				var responseStream = await response.Content.ReadAsStreamAsync();
+				await SaveSetup(setupFilePath, responseStream);
+			}
 		}
 
 		private static async Task SaveSetup(string setupFilePath, Stream setupStream)

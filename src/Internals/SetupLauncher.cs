@@ -24,7 +24,7 @@ namespace FlareNet.Core.Internals
 
 		protected virtual bool StartSetupProcess(string setupFile, string arguments)
 		{
-			return new Process
+			using (var process = new Process
 			{
 				StartInfo = new ProcessStartInfo(setupFile)
 				{
@@ -32,7 +32,10 @@ namespace FlareNet.Core.Internals
 					CreateNoWindow = true,
 					Verb = "runas"
 				}
-			}.Start();
+			})
+			{
+				return process.Start();
+			}
 		}
 	}
 }
