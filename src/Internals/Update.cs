@@ -30,7 +30,7 @@ namespace FlareNet.Core.Internals
 		/// <summary>
 		/// The length comes from the feed; zero means the size is not checked.
 		/// </summary>
-		public int SetupFileLenght => _release.Update.ReliabilityOptions.Length;
+		public int SetupFileLength => _release.Update.ReliabilityOptions.Length;
 		public string SetupFileHash => _release.Update.ReliabilityOptions.Hash;
 	}
 }

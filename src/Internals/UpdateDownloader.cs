@@ -39,7 +39,7 @@ namespace FlareNet.Core.Internals
 			var setupFilePath = _setupFilePathBuilder.Build(updateChannel, userVersion);
 			await _setupDownloader.DownloadAsync(update.SetupUrl, setupFilePath);
 			// All four checks run here: size, hash, WinTrust chain and signer match.
-			var isSetupFileValid = _setupFileValidator.IsValid(setupFilePath, update.SetupFileLenght, update.SetupFileHash, certificateInfo, true, true);
+			var isSetupFileValid = _setupFileValidator.IsValid(setupFilePath, update.SetupFileLength, update.SetupFileHash, certificateInfo, true, true);
 			return isSetupFileValid ? Option<string>.Some(setupFilePath) : Option<string>.None;
 		}
 	}
