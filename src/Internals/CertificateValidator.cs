@@ -20,7 +20,7 @@ namespace FlareNet.Core.Internals
 		/// </summary>
 		private static readonly IntPtr INVALID_HANDLE_VALUE = new IntPtr(-1);
 		private const string WINTRUST_ACTION_GENERIC_VERIFY_V2 = "{00AAC56B-CD44-11d0-8CC2-00C04FC295EE}";
-		private const string CertificatePoliciesAnyPolicyOid = "2.5.29.32";
+		private const string CertificatePoliciesOid = "2.5.29.32";
 
 		[DllImport("wintrust.dll", CharSet = CharSet.Unicode, ExactSpelling = true, SetLastError = false)]
 		private static extern WinVerifyTrustResult WinVerifyTrust(
@@ -72,13 +72,13 @@ namespace FlareNet.Core.Internals
 		/// Searches the formatted text of the certificate-policies extension for IssuerOid as a
 		/// substring.
 		/// </summary>
-		private static bool IsCertificateCodeSigningEV(X509Certificate2 certificate, CertificateInfo certificateToValidate)
+		private static bool IsCertificateCodeSigningEV(X509Certificate2 certificate, CertificateInfo certificateInfo)
 		{
 			return certificate.Extensions
 				.Cast<X509Extension>()
-				.Where(ext => ext.Oid.Value == CertificatePoliciesAnyPolicyOid)
+				.Where(ext => ext.Oid.Value == CertificatePoliciesOid)
 				.Select(ext => new AsnEncodedData(ext.Oid, ext.RawData).Format(true))
-				.Any(ext => ext.Contains(certificateToValidate.IssuerOid));
+				.Any(ext => ext.Contains(certificateInfo.IssuerOid));
 		}
 	}
 }

@@ -23,16 +23,16 @@ namespace FlareNet.Core.Internals
 
 		public StoredUpdate GetStoredUpdate(string updateChannel, CertificateInfo certificateInfo)
 		{
-			var updateInfo = _updateRepository.Load(updateChannel);
+			var storedUpdate = _updateRepository.Load(updateChannel);
 			// A stored installer only gets the certificate checks, since length zero and an empty
 			// hash skip the others.
-			var isSetupFileValid = _setupFileValidator.IsValid(updateInfo.SetupPath, 0, string.Empty, certificateInfo, true, true);
+			var isSetupFileValid = _setupFileValidator.IsValid(storedUpdate.SetupPath, 0, string.Empty, certificateInfo, true, true);
 			if (!isSetupFileValid)
 			{
 				return null;
 			}
 
-			return updateInfo;
+			return storedUpdate;
 		}
 
 		/// <summary>

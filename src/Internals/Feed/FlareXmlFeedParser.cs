@@ -29,7 +29,7 @@ namespace FlareNet.Core.Internals.Feed
         /// <summary>
         /// Channel name used when the feed omits or blanks the name attribute.
         /// </summary>
-        private const string DefaultTestChannel = "default";
+        private const string DefaultChannelName = "default";
 
         public IEnumerable<Channel> Parse(string content)
         {
@@ -48,7 +48,7 @@ namespace FlareNet.Core.Internals.Feed
             var title = GetRequiredElementValue(channel, "title");
             var desc = GetRequiredElementValue(channel, "description");
 
-            var t = new Channel(name)
+            var parsedChannel = new Channel(name)
             {
                 Title = title,
                 Description = desc
@@ -57,11 +57,11 @@ namespace FlareNet.Core.Internals.Feed
             // Absent or empty keeps the channel default of 0.0.
             var minReleaseVersion = GetOptionalAttributeValue(channel, "minReleaseVersion");
             if (!string.IsNullOrEmpty(minReleaseVersion))
-                t.MinimumReleaseVersion = ParseVersion(minReleaseVersion);
+                parsedChannel.MinimumReleaseVersion = ParseVersion(minReleaseVersion);
 
-            t.Releases.AddRange(ParseReleases(channel));
-            t.DeprecatedReleases.AddRange(ParseDeprecatedReleases(channel));
-            return t;
+            parsedChannel.Releases.AddRange(ParseReleases(channel));
+            parsedChannel.DeprecatedReleases.AddRange(ParseDeprecatedReleases(channel));
+            return parsedChannel;
         }
 
         private static string ParseChannelName(XElement channel)
@@ -69,7 +69,7 @@ namespace FlareNet.Core.Internals.Feed
             var name = GetOptionalAttributeValue(channel, "name");
             // Whitespace-only names also fall back to the default.
             if (string.IsNullOrWhiteSpace(name))
-                return DefaultTestChannel;
+                return DefaultChannelName;
 
             return name;
         }

@@ -48,9 +48,9 @@ namespace FlareNet.Core.Internals.Storage
                 {
                     using (var sw = new StreamWriter(fs))
                     {
-                        using (var typedOut = new XmlTextWriter(sw))
+                        using (var xmlWriter = new XmlTextWriter(sw))
                         {
-                            _serializer.WriteObject(typedOut, collection);
+                            _serializer.WriteObject(xmlWriter, collection);
                         }
                     }
                 }

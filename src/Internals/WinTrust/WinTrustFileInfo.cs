@@ -18,10 +18,10 @@ namespace FlareNet.Core.Internals.WinTrust
         private IntPtr hFile = IntPtr.Zero;      // optional, open handle to FilePath
         private IntPtr pgKnownSubject = IntPtr.Zero; // optional: subject type if it is known
         
-        public WinTrustFileInfo(string _filePath)
+        public WinTrustFileInfo(string filePath)
         {
             // Unmanaged copy of the path; it leaks unless Dispose is called.
-            pszFilePath = Marshal.StringToCoTaskMemAuto(_filePath);
+            pszFilePath = Marshal.StringToCoTaskMemAuto(filePath);
         }
 
         public void Dispose()
