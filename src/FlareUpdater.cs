@@ -6,7 +6,6 @@ using FlareNet.Core.Internals;
 using FlareNet.Core.Internals.Feed;
 using FlareNet.Core.Internals.Storage;
 using FlareNet.Shared;
-using SetupDownloader = FlareNet.Core.Internals.SetupDownloader;
 
 namespace FlareNet.Core
 {
@@ -88,8 +87,7 @@ namespace FlareNet.Core
 
 			try
 			{
-				var updateInfo = await _updateManager.FindNewestUpdate(updateChannel, _userVersion);
-				return updateInfo;
+				return await _updateManager.FindNewestUpdate(updateChannel, _userVersion);
 			}
 			catch (FlareException)
 			{
@@ -111,8 +109,7 @@ namespace FlareNet.Core
 
 			try
 			{
-				var updateInfo = await _updateManager.DownloadNewestUpdate(certificateInfo, updateChannel, _userVersion);
-				return updateInfo;
+				return await _updateManager.DownloadNewestUpdate(certificateInfo, updateChannel, _userVersion);
 			}
 			catch (FlareException)
 			{

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using FlareNet.Core.Internals.WinTrust;
 using FlareNet.Shared;
-using X509Certificate2 = System.Security.Cryptography.X509Certificates.X509Certificate2;
 
 namespace FlareNet.Core.Internals
 {
